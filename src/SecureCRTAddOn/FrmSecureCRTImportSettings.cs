@@ -154,6 +154,7 @@ namespace RemoteDesktopManager.AddOn.SecureCRTAddOn
             this.Name = "FrmSecureCRTImportSettings";
             this.StartPosition = System.Windows.Forms.FormStartPosition.CenterParent;
             this.Text = "Remote Desktop Manager";
+            this.FormClosing += new System.Windows.Forms.FormClosingEventHandler(this.FrmSecureCRTImportSettings_FormClosing);
             ((System.ComponentModel.ISupportInitialize)(this.pictureBox)).EndInit();
             this.ResumeLayout(false);
             this.PerformLayout();
@@ -200,6 +201,15 @@ namespace RemoteDesktopManager.AddOn.SecureCRTAddOn
         public bool ReadyToImport()
         {
             return freSessionConfiguration.CanSaveFromControls();
+        }
+
+        private void FrmSecureCRTImportSettings_FormClosing(object sender, FormClosingEventArgs e)
+        {
+            // OK is refused, and the dialog kept open, until the chosen folder can be imported.
+            if (this.DialogResult == DialogResult.OK && !this.ReadyToImport())
+            {
+                e.Cancel = true;
+            }
         }
     }
 }
