@@ -29,6 +29,7 @@ namespace RemoteDesktopManager.AddOn.Example
             PrintRegistration(import);
             Console.WriteLine("  MenuText={0}", import.MenuText);
             PrintRegistration(vpn);
+            Console.WriteLine("SecureCRT installation path: " + AddOnServices.GetInstallationPath("SecureCRT"));
 
             string command = args.Length > 0 ? args[0] : string.Empty;
             string file = args.Length > 1 ? args[1] : null;
