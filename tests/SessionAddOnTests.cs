@@ -13,7 +13,7 @@ namespace RemoteDesktopManager.AddOn.Tests
     using Xunit;
 
     [Collection("AddOns")]
-    public class SessionAddOnTests
+    public class SessionAddOnTests : IDisposable
     {
         private readonly AddOnFixture fixture;
         private readonly SecureCRTAddOn addOn = new SecureCRTAddOn();
@@ -21,6 +21,14 @@ namespace RemoteDesktopManager.AddOn.Tests
         public SessionAddOnTests(AddOnFixture fixture)
         {
             this.fixture = fixture;
+        }
+
+        /// <summary>
+        /// Points the installation path back at the SecureCRT stand-in after each test.
+        /// </summary>
+        public void Dispose()
+        {
+            AddOnServices.SetInstallationPath("SecureCRT", this.fixture.StandInFolder);
         }
 
         [Fact]
@@ -36,18 +44,15 @@ namespace RemoteDesktopManager.AddOn.Tests
 
             AddOnServices.SetInstallationPath("SecureCRT", null);
             Assert.EndsWith(@"VanDyke Software\SecureCRT\", AddOnServices.GetInstallationPath("SecureCRT"));
-            AddOnServices.SetInstallationPath("SecureCRT", this.fixture.StandInFolder);
         }
 
         [Fact]
         public void SupportEmbeddedStartsWithHostVersion89()
         {
-            string version = AddOnServices.ApplicationVersion;
             AddOnServices.ApplicationVersion = "8.8.9.9";
             Assert.False(this.addOn.SupportEmbedded);
             AddOnServices.ApplicationVersion = "8.9.0.0";
             Assert.True(this.addOn.SupportEmbedded);
-            AddOnServices.ApplicationVersion = version;
         }
 
         [Fact]
@@ -66,7 +71,6 @@ namespace RemoteDesktopManager.AddOn.Tests
         {
             AddOnServices.SetInstallationPath("SecureCRT", this.fixture.ConfigFolder);
             Assert.Null(this.addOn.ConnectExternal(AddOnFixture.Xml(string.Empty, "web")));
-            AddOnServices.SetInstallationPath("SecureCRT", this.fixture.StandInFolder);
         }
 
         [Fact]
@@ -91,7 +95,6 @@ namespace RemoteDesktopManager.AddOn.Tests
             AddOnServices.SetInstallationPath("SecureCRT", folder);
 
             Assert.Null(this.addOn.CreateEmbeddedFrame(AddOnFixture.Xml(this.fixture.ConfigFolder, "web"), null));
-            AddOnServices.SetInstallationPath("SecureCRT", this.fixture.StandInFolder);
         }
 
         [Fact]
