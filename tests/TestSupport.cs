@@ -1,7 +1,6 @@
 namespace RemoteDesktopManager.AddOn.Tests
 {
     using System;
-    using System.Collections.Generic;
     using System.Diagnostics;
     using System.IO;
     using System.Linq;
