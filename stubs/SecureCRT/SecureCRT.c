@@ -10,6 +10,7 @@
 int main(int argc, char **argv)
 {
     const char *session = "";
+    const char *name;
     char title[512];
     char *dot;
     int i;
@@ -25,15 +26,14 @@ int main(int argc, char **argv)
     printf("\n");
     fflush(stdout);
 
-    for (i = 0; session[i] != '\0'; i++)
+    for (name = session; *session != '\0'; session++)
     {
-        if (session[i] == '/' || session[i] == '\\')
+        if (*session == '/' || *session == '\\')
         {
-            session += i + 1;
-            i = -1;
+            name = session + 1;
         }
     }
-    snprintf(title, sizeof(title) - 16, "%s", session);
+    snprintf(title, sizeof(title) - 16, "%s", name);
     dot = strrchr(title, '.');
     if (dot != NULL)
     {
