@@ -87,7 +87,7 @@ namespace RemoteDesktopManager.AddOn.Tests
         }
 
         [Fact]
-        public void CredentialRepositoryBlanksCredentialsAndEmbeddedModeSavesNoNewTab()
+        public void CredentialRepositoryBlanksCredentialsAndEmbeddedModeKeepsNewTab()
         {
             SecureCRTConfiguration configuration = new SecureCRTConfiguration { SharedSessionsDirectory = this.fixture.ConfigFolder + @"\", SessionName = "web", UserName = "bob", Password = "pw" };
             using (Form form = new Form())
@@ -99,7 +99,7 @@ namespace RemoteDesktopManager.AddOn.Tests
                 SecureCRTConfiguration saved = SecureCRTConfiguration.FromXml(editor.SaveFromControls());
                 Assert.Equal(string.Empty, saved.UserName);
                 Assert.Equal(string.Empty, saved.Password);
-                Assert.False(saved.NewTab);
+                Assert.True(saved.NewTab);
                 Assert.Equal(this.fixture.ConfigFolder, saved.SharedSessionsDirectory);
             }
         }

@@ -237,7 +237,16 @@ namespace RemoteDesktopManager.AddOn.SecureCRTAddOn
                 return null;
             }
             var filenames = new List<string>();
-            var fileNames = Directory.GetFiles(directory, "*.ini", SearchOption.AllDirectories);
+            string[] fileNames;
+            try
+            {
+                fileNames = Directory.GetFiles(directory, "*.ini", SearchOption.AllDirectories);
+            }
+            catch (Exception e) when (e is UnauthorizedAccessException || e is IOException)
+            {
+                // An unreadable subfolder or an unreachable share is treated like a missing folder.
+                return null;
+            }
             foreach (var fileName in fileNames)
             {
                 // Default.ini and __FolderData__.ini are skipped. Names are compared in upper
@@ -273,7 +282,7 @@ namespace RemoteDesktopManager.AddOn.SecureCRTAddOn
             dataTable.Columns.Add(new DataColumn("SessionName"));
 
             // Returns null, so no dialog opens, when the folder or its Sessions subfolder is
-            // missing, or when no session files are found.
+            // missing or cannot be read, or when no session files are found.
             var filenames = this.GetSessionFiles(directory);
             if (null == filenames)
             {

@@ -348,9 +348,8 @@ namespace RemoteDesktopManager.AddOn.SecureCRTAddOn
         {
             var configuration = new SecureCRTConfiguration();
             configuration.OtherParameters = this.txtOtherParameter.Text;
-            // A disabled check box never saves as true, so in embedded mode NewTab is stored false
-            // whatever the box shows.
-            configuration.NewTab = this.chkNewTab.Enabled && this.chkNewTab.Checked;
+            // The box keeps the user's choice, even while embedded mode disables it.
+            configuration.NewTab = this.chkNewTab.Checked;
             configuration.WaitDelay = (int)this.numWaitDelay.Value;
             // With the credential repository in use, the typed user name and password are replaced
             // by empty strings, so no credentials are kept in this session's XML.
