@@ -20,7 +20,7 @@ namespace RemoteDesktopManager.AddOn.SecureCRTAddOn
         private TextBox txtOtherParameter;
         private Label lblOtherParametersIfDesired;
         private CheckBox chkNewTab;
-        private Label label1;
+        private Label lblDefaultValuesForNewSessions;
         private System.DirectoryServices.DirectoryEntry directoryEntry1;
 
         protected override void Dispose(bool disposing)
@@ -43,7 +43,7 @@ namespace RemoteDesktopManager.AddOn.SecureCRTAddOn
             this.txtOtherParameter = new System.Windows.Forms.TextBox();
             this.lblOtherParametersIfDesired = new System.Windows.Forms.Label();
             this.chkNewTab = new System.Windows.Forms.CheckBox();
-            this.label1 = new System.Windows.Forms.Label();
+            this.lblDefaultValuesForNewSessions = new System.Windows.Forms.Label();
             this.directoryEntry1 = new System.DirectoryServices.DirectoryEntry();
             ((System.ComponentModel.ISupportInitialize)(this.pictureBox)).BeginInit();
             this.SuspendLayout();
@@ -127,20 +127,20 @@ namespace RemoteDesktopManager.AddOn.SecureCRTAddOn
             this.chkNewTab.Text = "New tab";
             this.chkNewTab.UseVisualStyleBackColor = true;
             // 
-            // label1
+            // lblDefaultValuesForNewSessions
             // 
-            this.label1.AutoSize = true;
-            this.label1.Location = new System.Drawing.Point(59, 128);
-            this.label1.Name = "label1";
-            this.label1.Size = new System.Drawing.Size(159, 13);
-            this.label1.TabIndex = 29;
-            this.label1.Text = "Default values for new sessions.";
+            this.lblDefaultValuesForNewSessions.AutoSize = true;
+            this.lblDefaultValuesForNewSessions.Location = new System.Drawing.Point(59, 128);
+            this.lblDefaultValuesForNewSessions.Name = "lblDefaultValuesForNewSessions";
+            this.lblDefaultValuesForNewSessions.Size = new System.Drawing.Size(159, 13);
+            this.lblDefaultValuesForNewSessions.TabIndex = 29;
+            this.lblDefaultValuesForNewSessions.Text = "Default values for new sessions.";
             // 
             // FrmSecureCRTImportSettings
             // 
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.None;
             this.ClientSize = new System.Drawing.Size(507, 247);
-            this.Controls.Add(this.label1);
+            this.Controls.Add(this.lblDefaultValuesForNewSessions);
             this.Controls.Add(this.txtOtherParameter);
             this.Controls.Add(this.lblOtherParametersIfDesired);
             this.Controls.Add(this.chkNewTab);
