@@ -309,8 +309,7 @@ namespace RemoteDesktopManager.AddOn.SecureCRTAddOn
                 this.InitializeSessionDataGridView(frmSelectSession.DataGridView);
                 if (frmSelectSession.ShowDialog() == System.Windows.Forms.DialogResult.OK)
                 {
-                    var sessionName = frmSelectSession.CurrentRow["SessionName"].ToString();
-                    return sessionName;
+                    return frmSelectSession.CurrentRow["SessionName"].ToString();
                 }
             }
 

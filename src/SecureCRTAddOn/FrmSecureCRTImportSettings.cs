@@ -164,9 +164,8 @@ namespace RemoteDesktopManager.AddOn.SecureCRTAddOn
         {
             InitializeComponent();
             pictureBox.Image = Resources.SecureCRTLarge;
-            SecureCRTConfiguration configuration = new SecureCRTConfiguration();
             // The editor starts from a fresh configuration in Import mode.
-            freSessionConfiguration.LoadInControls(configuration, SessionAddOnEditMode.Import);
+            freSessionConfiguration.LoadInControls(new SecureCRTConfiguration(), SessionAddOnEditMode.Import);
         }
 
         public List<SecureCRTConfiguration> SessionList

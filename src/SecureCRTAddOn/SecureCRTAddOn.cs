@@ -25,12 +25,10 @@ namespace RemoteDesktopManager.AddOn.SecureCRTAddOn
         public SecureCRTAddOn()
             : base()
         {
-            string regKey = string.Empty;
-            string appName = APPLICATION_NAME;
             // The default install folder is the vendor path under Program Files, e.g. "C:\Program
             // Files\VanDyke Software\SecureCRT\".
             string defaultPath = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles), DEFAULT_PATH);
-            AddOnServices.RegisterInstallationPath(regKey, appName, defaultPath, new string[] { APPLICATION_EXECUTABLE }, "SecureCRT (SecureCRT.exe) Installation Path", string.Empty, "http://www.vandyke.com/download/index.html", Resources.SecureCRTSmall, Resources.SecureCRTLarge);
+            AddOnServices.RegisterInstallationPath(string.Empty, APPLICATION_NAME, defaultPath, new string[] { APPLICATION_EXECUTABLE }, "SecureCRT (SecureCRT.exe) Installation Path", string.Empty, "http://www.vandyke.com/download/index.html", Resources.SecureCRTSmall, Resources.SecureCRTLarge);
         }
         #endregion
 

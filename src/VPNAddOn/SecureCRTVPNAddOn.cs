@@ -31,11 +31,9 @@ namespace RemoteDesktopManager.AddOn.VPNAddOn
         public SecureCRTVPNAddOn()
             : base()
         {
-            string regKey = string.Empty;
-            string appName = APPLICATION_NAME;
             string defaultPath = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles), DEFAULT_PATH);
 
-            AddOnServices.RegisterInstallationPath(regKey, appName, defaultPath, new string[] { APPLICATION_EXECUTABLE }, "SecureCRT (SecureCRT.exe) Installation Path", string.Empty, "http://www.vandyke.com/download/index.html", SecureCRTAddOn.Resources.SecureCRTSmall, SecureCRTAddOn.Resources.SecureCRTLarge);
+            AddOnServices.RegisterInstallationPath(string.Empty, APPLICATION_NAME, defaultPath, new string[] { APPLICATION_EXECUTABLE }, "SecureCRT (SecureCRT.exe) Installation Path", string.Empty, "http://www.vandyke.com/download/index.html", SecureCRTAddOn.Resources.SecureCRTSmall, SecureCRTAddOn.Resources.SecureCRTLarge);
         }
         #endregion
 
