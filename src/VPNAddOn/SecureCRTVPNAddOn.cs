@@ -12,9 +12,6 @@ namespace RemoteDesktopManager.AddOn.VPNAddOn
     {
         #region Constants
         public const string ADDON_ID = "{5DF7EF65-21F7-46EB-8A9C-EB1C174CCE02}";
-        #endregion
-
-        #region Constants
         private const string APPLICATION_NAME = "SecureCRT";
         private const string APPLICATION_EXECUTABLE = "SecureCRT.exe";
         private const string DEFAULT_PATH = @"VanDyke Software\SecureCRT\";
