@@ -50,13 +50,13 @@ namespace RemoteDesktopManager.AddOn.SecureCRTAddOn
         {
             get
             {
-                var filenames = this.GetSessionFiles(this.ActualSessionFolder);
-                if (null == filenames)
+                var sessionNames = this.GetSessionFiles(this.ActualSessionFolder);
+                if (null == sessionNames)
                 {
                     return new List<string>();
                 }
                 // Always returns a list; a missing folder gives an empty one.
-                return filenames;
+                return sessionNames;
             }
         }
 
@@ -236,18 +236,18 @@ namespace RemoteDesktopManager.AddOn.SecureCRTAddOn
             {
                 return null;
             }
-            var filenames = new List<string>();
-            string[] fileNames;
+            var sessionNames = new List<string>();
+            string[] files;
             try
             {
-                fileNames = Directory.GetFiles(directory, "*.ini", SearchOption.AllDirectories);
+                files = Directory.GetFiles(directory, "*.ini", SearchOption.AllDirectories);
             }
             catch (Exception e) when (e is UnauthorizedAccessException || e is IOException)
             {
                 // An unreadable subfolder or an unreachable share is treated like a missing folder.
                 return null;
             }
-            foreach (var fileName in fileNames)
+            foreach (var fileName in files)
             {
                 // Default.ini and __FolderData__.ini are skipped. Names are compared in upper
                 // case, so the match ignores case.
@@ -261,17 +261,17 @@ namespace RemoteDesktopManager.AddOn.SecureCRTAddOn
 
                 // Gives the path relative to the Sessions folder, minus the ".ini" (4 characters).
                 // For example, "C:\cfg\Sessions\lab\srv1.ini" becomes "lab\srv1".
-                var filename = fileName.Substring(directory.Length + 1);
-                filename = filename.Remove(filename.Length - 4);
-                if (string.IsNullOrEmpty(filename))
+                var sessionName = fileName.Substring(directory.Length + 1);
+                sessionName = sessionName.Remove(sessionName.Length - 4);
+                if (string.IsNullOrEmpty(sessionName))
                 {
                     continue;
                 }
 
-                filenames.Add(filename);
+                sessionNames.Add(sessionName);
             }
 
-            return filenames;
+            return sessionNames;
         }
 
         #endregion
@@ -283,20 +283,20 @@ namespace RemoteDesktopManager.AddOn.SecureCRTAddOn
 
             // Returns null, so no dialog opens, when the folder or its Sessions subfolder is
             // missing or cannot be read, or when no session files are found.
-            var filenames = this.GetSessionFiles(directory);
-            if (null == filenames)
+            var sessionNames = this.GetSessionFiles(directory);
+            if (null == sessionNames)
             {
                 return null;
             }
 
-            foreach (var fileName in filenames)
+            foreach (var sessionName in sessionNames)
             {
-                if (string.IsNullOrEmpty(fileName))
+                if (string.IsNullOrEmpty(sessionName))
                 {
                     continue;
                 }
 
-                dataTable.Rows.Add(new object[] { fileName });
+                dataTable.Rows.Add(new object[] { sessionName });
             }
 
             if (dataTable.Rows.Count == 0)
